@@ -1,0 +1,35 @@
+using System ;
+
+/// <summary>
+/// Carries one parser event; name, attributes and level are set only for element and declaration
+/// events, text only for text and comment events.
+/// </summary>
+public class XmlNodeEventArgs
+{
+  public XmlNodeType Type ;
+  public string Name ;
+  public XmlAttributeCollection Attributes ;
+  public string Text ;
+  public XmlFilePos Start ;
+  public XmlFilePos End ;
+  public int Level ;
+
+  public XmlNodeEventArgs( XmlNodeType type, string name, XmlAttributeCollection args, XmlFilePos start, XmlFilePos end, int level )
+  {
+    this.Type = type ;
+    this.Name = name ;
+    this.Attributes = args ;
+    this.Start = start ;
+    this.End = end ;
+    this.Level = level ;
+  }
+
+  public XmlNodeEventArgs( XmlNodeType type, string text, XmlFilePos start, XmlFilePos end )
+  {
+    this.Type = type ;
+    this.Text = text ;
+    this.Start = start ;
+    this.End = end ;
+  }
+
+}
