@@ -33,3 +33,21 @@ public class XmlNodeEventArgs
   }
 
 }
+
+/// <summary>
+/// The kinds of node the parser raises an event for.
+/// </summary>
+public enum XmlNodeType
+{
+  DocumentStart,
+  ElementStart,
+  ElementEnd,
+  Text,
+  Comment
+}
+
+/// <summary>
+/// Handles one parser event; what it returns for an element start becomes the parent of the
+/// element's nested nodes.
+/// </summary>
+public delegate object XmlNodeEventHandler( object parent, XmlNodeEventArgs args ) ;
