@@ -341,9 +341,9 @@ public class XmlParser
     {
       throw new Exception( "Illegal comment tag \"" + s + "\"" ) ;
     }
-    // Drops "<!--" and "-->", but the event carries the whole tag s.
+    // Drops "<!--" and "-->".
     string comment = s.Substring( 4, s.Length - 7 ) ;
-    OnXmlNode( parent, new XmlNodeEventArgs( XmlNodeType.Comment, s, start, end ) ) ;
+    OnXmlNode( parent, new XmlNodeEventArgs( XmlNodeType.Comment, comment, start, end ) ) ;
   }
 
   protected void GetDocInfo( object parent, string s, XmlFilePos start, XmlFilePos end )
