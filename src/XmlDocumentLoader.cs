@@ -29,9 +29,9 @@ public class XmlDocumentLoader
 
   public XmlDocument Load()
   {
-    // Reset so the same loader can be reused, though the document object and its root element are
-    // kept between loads.
+    // Reset so the same loader can be reused; each load builds a new document.
     docFlag = false ;
+    doc = new XmlDocument( xp.Filename ) ;
     xp.Load() ;
     return doc ;
   }
@@ -39,6 +39,7 @@ public class XmlDocumentLoader
   public XmlDocument Load( string data )
   {
     docFlag = false ;
+    doc = new XmlDocument( xp.Filename ) ;
     xp.Load( data ) ;
     return doc ;
   }

@@ -77,6 +77,7 @@ public class XmlParser
     {
       this.tr = tr ;
       eof = false ;
+      CurPos = new XmlFilePos( 0, 0, 0 ) ;
       GetText( null ) ;
       while ( !eof )
       {

@@ -13,7 +13,8 @@ public class XmlLibTests
   public void LoadFromString_BuildsTreeWithPositions()
   {
     string data = "<?xml version=\"1.0\" encoding=\"utf-8\" standalone=\"yes\"?>\r\n<a x=\"1 &lt; 2\">\r\n  hi <b/> there\r\n</a>" ;
-    XmlDocument doc = new XmlDocumentLoader().Load( data ) ;
+    XmlDocumentLoader loader = new XmlDocumentLoader() ;
+    XmlDocument doc = loader.Load( data ) ;
     Assert.Equal( "1.0", doc.Version ) ;
     Assert.Equal( "utf-8", doc.Encoding ) ;
     Assert.Equal( "yes", doc.Standalone ) ;
@@ -30,6 +31,11 @@ public class XmlLibTests
     Assert.Equal( "96 (3:4)", a.BlockEnd.ToString() ) ;
     Assert.Equal( "80 (2:5)", b.Start.ToString() ) ;
     Assert.Equal( "84 (2:9)", b.BlockEnd.ToString() ) ;
+    // A reused loader builds a new document, with positions counted from the new input's start.
+    XmlDocument again = loader.Load( "<c/>" ) ;
+    Assert.Equal( "c", again.RootElement.Name ) ;
+    Assert.Equal( "0 (0:0)", again.RootElement.Start.ToString() ) ;
+    Assert.Equal( "a", doc.RootElement.Name ) ;
   }
 
   [Fact]
