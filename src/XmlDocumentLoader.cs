@@ -22,7 +22,6 @@ public class XmlDocumentLoader
 
   public XmlDocumentLoader( string filename, System.Text.Encoding enc )
   {
-    doc = new XmlDocument( filename ) ;
     xp = new XmlParser( filename, enc ) ;
     xp.XmlNode += new XmlNodeEventHandler( xp_XmlNode ) ;
   }
