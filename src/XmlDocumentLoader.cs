@@ -1,4 +1,3 @@
-//---- XmlDocumentLoader.cs ----//
 using System ;
 using System.Text ;
 
