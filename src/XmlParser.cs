@@ -314,13 +314,13 @@ public class XmlParser
     }
     int pos = 0 ;
     string name = GetElementName( s2, ref pos ) ;
-    XmlAttributeCollection ht = new XmlAttributeCollection() ;
+    XmlAttributeCollection attributes = new XmlAttributeCollection() ;
     while ( pos < s2.Length )
     {
-      ht.Add( GetAttribute( s2, ref pos ) ) ;
+      attributes.Add( GetAttribute( s2, ref pos ) ) ;
     }
     // The handler's return value becomes the parent for this element's text and children.
-    object newParent = OnXmlNode( parent, new XmlNodeEventArgs( XmlNodeType.ElementStart, name, ht, start, end, level ) ) ;
+    object newParent = OnXmlNode( parent, new XmlNodeEventArgs( XmlNodeType.ElementStart, name, attributes, start, end, level ) ) ;
     if ( !closeTag )
     {
       GetText( newParent ) ;
@@ -357,12 +357,12 @@ public class XmlParser
     string s2 = s.Substring( 2, s.Length - 4 ).Trim() ;
     int pos = 0 ;
     string name = GetElementName( s2, ref pos ) ;
-    XmlAttributeCollection ht = new XmlAttributeCollection() ;
+    XmlAttributeCollection attributes = new XmlAttributeCollection() ;
     while ( pos < s2.Length )
     {
-      ht.Add( GetAttribute( s2, ref pos ) );
+      attributes.Add( GetAttribute( s2, ref pos ) );
     }
-    OnXmlNode( parent, new XmlNodeEventArgs( XmlNodeType.DocumentStart, name, ht, start, end, 0 ) ) ;
+    OnXmlNode( parent, new XmlNodeEventArgs( XmlNodeType.DocumentStart, name, attributes, start, end, 0 ) ) ;
   }
 
   protected void SkipWhitespaces( string s, ref int pos )
