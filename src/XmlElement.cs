@@ -96,23 +96,23 @@ public class XmlElementCollection : ArrayList
   {
     get
     {
-      XmlElement xa = Find( name, false ) ;
-      if ( xa == null )
+      XmlElement elem = Find( name, false ) ;
+      if ( elem == null )
       {
         throw new Exception( "Element " + name + " not found" ) ;
       }
-      return xa ;
+      return elem ;
     }
   }
 
   public XmlElement Find( string name, bool ignoreCase )
   {
-    foreach ( XmlElement xa in this )
+    foreach ( XmlElement elem in this )
     {
       // With ignoreCase false the comparison is case sensitive.
-      if ( string.Compare( xa.Name, name, ignoreCase ) == 0 )
+      if ( string.Compare( elem.Name, name, ignoreCase ) == 0 )
       {
-        return xa ;
+        return elem ;
       }
     }
     return null ;
@@ -126,11 +126,11 @@ public class XmlElementCollection : ArrayList
   public XmlElementCollection FindAll( string name, bool ignoreCase )
   {
     XmlElementCollection al = new XmlElementCollection() ;
-    foreach ( XmlElement xa in this )
+    foreach ( XmlElement elem in this )
     {
-      if ( string.Compare( xa.Name, name, ignoreCase ) == 0 )
+      if ( string.Compare( elem.Name, name, ignoreCase ) == 0 )
       {
-        al.Add( xa ) ;
+        al.Add( elem ) ;
       }
     }
     return al ;
